@@ -1,7 +1,6 @@
 #nullable enable
 
 using telmeren;
-using telmeren.API.TSoLite;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using NLog;

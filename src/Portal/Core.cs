@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using NLog;
 using telmeren.API.IoT.Application;
+using LegacyApiResponse = telmeren.API.IoT.Application.ApiResponse;
 using Newtonsoft.Json.Linq;
 
 namespace telmeren.API.IoT.Portal
