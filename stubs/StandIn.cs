@@ -34,11 +34,14 @@ public static class StandIn
             ["list"] = new JsonObject { ["device"] = new JsonObject(devices.Select(d => KeyValuePair.Create((string)d["id"]!, (JsonNode?)d.DeepClone()))) }
         });
 
-        string Login(JsonNode user)
+        // Hands the user a new token through answer, or 401 when no user passed the password check.
+        IResult Login(JsonNode? user, Func<string, IResult> answer)
         {
+            if (user == null)
+                return Answer(401, "Wrong user or password", http: 401);
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24));
             tokens[token] = user;
-            return token;
+            return answer(token);
         }
 
         JsonNode? CheckPassword(JsonObject body, string userField, string passwordField, Func<JsonNode, bool> allowed) =>
@@ -60,12 +63,9 @@ public static class StandIn
             });
 
         Post("/iot/user/login.php", false, (body, _, _) =>
-            CheckPassword(body, "usr", "pwd", _ => true) is JsonNode user
-                ? Answer(200, "OK", Login(user)) : Answer(401, "Wrong user or password", http: 401));
+            Login(CheckPassword(body, "usr", "pwd", _ => true), token => Answer(200, "OK", token)));
         Post("/tenant/currentTenant", false, (body, _, _) =>
-            CheckPassword(body, "username", "password", _ => true) is JsonNode user
-                ? Results.Json(new JsonObject { ["access_token"] = Login(user) })
-                : Answer(401, "Wrong user or password", http: 401));
+            Login(CheckPassword(body, "username", "password", _ => true), token => Results.Json(new JsonObject { ["access_token"] = token })));
 
         foreach (var (products, groups, devices) in new[]
         {
@@ -118,15 +118,12 @@ public static class StandIn
                 Application(ctx) is JsonNode application ? handle(body, caller, application)
                     : Answer(404, "Application not found", http: 404));
 
+        IResult Token(string token) => Results.Json(new JsonObject { ["token"] = token });
         Post("/api/v3/app/_portal/auth/login", false, (body, _, _) =>
-            CheckPassword(body, "username", "password", u => (bool?)u["portal"] == true) is JsonNode user
-                ? Results.Json(new JsonObject { ["token"] = Login(user) })
-                : Answer(401, "Wrong user or password", http: 401));
+            Login(CheckPassword(body, "username", "password", u => (bool?)u["portal"] == true), Token));
         Api("auth/login", false, (body, _, application) =>
-            CheckPassword(body, "username", "password",
-                u => u["applications"]!.AsArray().Any(a => (string?)a == (string?)application["id"])) is JsonNode user
-                ? Results.Json(new JsonObject { ["token"] = Login(user) })
-                : Answer(401, "Wrong user or password", http: 401));
+            Login(CheckPassword(body, "username", "password",
+                u => u["applications"]!.AsArray().Any(a => (string?)a == (string?)application["id"])), Token));
 
         Api("user/card", true, (body, caller, _) =>
         {

@@ -34,13 +34,12 @@ public class RulesTests(StandInFixture standIn)
     }
 
     [Fact]
-    public async Task RecursiveTakesInSubGroupsOnlyWhenOne()
+    public async Task RecursiveZeroLeavesOutSubGroups()
     {
+        // The device-list tests show that the default, recursive 1, takes in the sub-groups.
         var core = await standIn.LoggedInCore();
-        Assert.Equal(["d-0001", "d-0002", "d-0003"], (await core.GetDeviceList(new IoT.DeviceListRequest { gid = "g-north", recursive = 1 }))!.list.device.Keys);
-        Assert.Equal(["d-0001"], (await core.GetDeviceList(new IoT.DeviceListRequest { gid = "g-north", recursive = 0 }))!.list.device.Keys);
+        Assert.Equal(["d-0002"], (await core.GetDeviceList(new IoT.DeviceListRequest { gid = "g-north-house1", recursive = 0 }))!.list.device.Keys);
         var portal = await standIn.LoggedInPortal();
-        Assert.Equal(["d-0001", "d-0002", "d-0003"], (await portal.GetDeviceList(new Portal.DeviceListRequest { gid = "g-north", recursive = 1 })).list.device.Keys);
-        Assert.Equal(["d-0001"], (await portal.GetDeviceList(new Portal.DeviceListRequest { gid = "g-north", recursive = 0 })).list.device.Keys);
+        Assert.Equal(["d-0002"], (await portal.GetDeviceList(new Portal.DeviceListRequest { gid = "g-north-house1", recursive = 0 })).list.device.Keys);
     }
 }
