@@ -91,13 +91,12 @@ public class Core
 
         HttpResponseMessage response = await client.PostAsync (url, httpContent);
         string json_result = await response.Content.ReadAsStringAsync ();
-        // Parsed before the status check, so a non-JSON error body throws here rather than
-        // returning false.
-        json = JObject.Parse (json_result);
         if (!response.IsSuccessStatusCode)
         {
             return false;
         }
+        // Parsed after the status check, so an error body that is not JSON gives false.
+        json = JObject.Parse (json_result);
 
         isInitialized = true;
         // The token is read from the "result" property; if it is absent JWT becomes null.

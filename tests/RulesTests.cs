@@ -1,3 +1,4 @@
+using telmeren.API.IoT.Application;
 using IoT = telmeren.API.IoT;
 using Portal = telmeren.API.IoT.Portal;
 
@@ -12,6 +13,16 @@ public class RulesTests(StandInFixture standIn)
         Assert.False(await standIn.Core().LoginAsync("anna.berg", "wrong"));
         Assert.False(await standIn.Portal().LoginAsync("anna.berg", "wrong"));
         Assert.False(await standIn.Api().LoginAsync("anna.berg", "wrong"));
+    }
+
+    [Fact]
+    public async Task AnErrorBodyThatIsNotJsonGivesFalse()
+    {
+        // Nothing is served under /none, so the stand-in answers 404 with an empty body.
+        var url = standIn.Url + "/none";
+        Assert.False(await new IoT.Core(url).LoginAsync("anna.berg", "Tulip-2024"));
+        Assert.False(await new Portal.Core(url).LoginAsync("anna.berg", "Tulip-2024"));
+        Assert.False(await new Api(new Api.Server { Name = "telmeren/iot-server", Url = url }, "greenhouse").LoginAsync("anna.berg", "Tulip-2024"));
     }
 
     [Fact]

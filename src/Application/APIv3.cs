@@ -143,10 +143,10 @@ namespace telmeren.API.IoT.Application
         public async Task<bool> LoginAsync(String username, String password, bool isPortalUser = false)
         {
             var url = _baseUrl + "/auth/login";
-            // Replaces every occurrence of the application text in the URL. Example: Application
+            // Portal users log in under "_portal" in place of the application. Example: Application
             // "demo" turns ".../app/demo/auth/login" into ".../app/_portal/auth/login".
             if (isPortalUser)
-                url = url.Replace(Application, "_portal");
+                url = ApiServer.Url.Trim('/') + _apiBaseUrlAppendSegment + "/_portal/auth/login";
 
             var jObject = new JObject()
                 {
@@ -159,12 +159,11 @@ namespace telmeren.API.IoT.Application
             // charset stays.
             content.Headers.ContentType.MediaType = "application/json";
             var response = await _client.PostAsync(url, content);
-            // The body is parsed before the status is checked, so a non-JSON error body throws
-            // here instead of returning false.
-            jObject = JObject.Parse(await response.Content.ReadAsStringAsync());
                 
             if (response.IsSuccessStatusCode)
             {
+                // Only a successful answer is parsed, so an error body that is not JSON gives false.
+                jObject = JObject.Parse(await response.Content.ReadAsStringAsync());
                 isInitialized = true;
                 JWT = (string)jObject["token"];
                 // The token becomes a default header, so every later call on this client sends it.

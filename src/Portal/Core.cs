@@ -57,8 +57,7 @@ namespace telmeren.API.IoT.Portal
         }
 
         /// <summary>
-        /// Returns false on a non-success status. A body that is not JSON throws before the status
-        /// is checked, because parsing comes first.
+        /// Returns false on a non-success status, whatever its body.
         /// </summary>
         public async Task<bool> LoginAsync(string username, string password)
         {
@@ -74,13 +73,11 @@ namespace telmeren.API.IoT.Portal
             HttpResponseMessage response = await this.httpClient.PostAsync(url, httpContent);
 
             string responseBody = await response.Content.ReadAsStringAsync();
-            // Parsing runs before the status check, so an error body must also be valid JSON or
-            // the call throws.
-            json = JObject.Parse(responseBody);
 
             if (!response.IsSuccessStatusCode)
                 return false;
             
+            json = JObject.Parse(responseBody);
             this.isLogedIn = true;
             // If the response has no access_token, this yields null and a header is still set with
             // an empty token.
