@@ -1,4 +1,3 @@
-using telmeren.API.IoT.Application;
 using IoT = telmeren.API.IoT;
 using Portal = telmeren.API.IoT.Portal;
 
@@ -20,9 +19,9 @@ public class RulesTests(StandInFixture standIn)
     {
         // Nothing is served under /none, so the stand-in answers 404 with an empty body.
         var url = standIn.Url + "/none";
-        Assert.False(await new IoT.Core(url).LoginAsync("anna.berg", "Tulip-2024"));
-        Assert.False(await new Portal.Core(url).LoginAsync("anna.berg", "Tulip-2024"));
-        Assert.False(await new Api(new Api.Server { Name = "telmeren/iot-server", Url = url }, "greenhouse").LoginAsync("anna.berg", "Tulip-2024"));
+        Assert.False(await standIn.Core(url).LoginAsync("anna.berg", "Tulip-2024"));
+        Assert.False(await standIn.Portal(url).LoginAsync("anna.berg", "Tulip-2024"));
+        Assert.False(await standIn.Api(url: url).LoginAsync("anna.berg", "Tulip-2024"));
     }
 
     [Fact]

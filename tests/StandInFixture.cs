@@ -11,11 +11,11 @@ public sealed class StandInFixture : IAsyncLifetime
 
     public string Url => app.Urls.First();
 
-    public telmeren.API.IoT.Core Core() => new(Url);
+    public telmeren.API.IoT.Core Core(string? url = null) => new(url ?? Url);
 
-    public PortalCore Portal() => new(Url);
+    public PortalCore Portal(string? url = null) => new(url ?? Url);
 
-    public Api Api(string application = "greenhouse") => new(new Api.Server { Name = "telmeren/iot-server", Url = Url }, application);
+    public Api Api(string application = "greenhouse", string? url = null) => new(new Api.Server { Name = "telmeren/iot-server", Url = url ?? Url }, application);
 
     public async Task<telmeren.API.IoT.Core> LoggedInCore()
     {
