@@ -8,7 +8,6 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using NLog;
 using telmeren.API.IoT.Application;
-using LegacyApiResponse = telmeren.API.IoT.Application.ApiResponse;
 using Newtonsoft.Json.Linq;
 
 namespace telmeren.API.IoT.Portal
@@ -23,7 +22,7 @@ namespace telmeren.API.IoT.Portal
         private readonly string apiUrl = "https://api.iot-portal.example";
         private readonly HttpClient httpClient;
 
-        private bool isLogedIn = false;
+        private bool isLoggedIn = false;
         private string bearer;
 
         public string BaseUrl { get { return baseUrl; } }
@@ -78,7 +77,7 @@ namespace telmeren.API.IoT.Portal
                 return false;
             
             json = JObject.Parse(responseBody);
-            this.isLogedIn = true;
+            this.isLoggedIn = true;
             // If the response has no access_token, this yields null and a header is still set with
             // an empty token.
             this.bearer = (string)json["access_token"];
@@ -111,14 +110,14 @@ namespace telmeren.API.IoT.Portal
 
             // The portal wraps data in an envelope. A 2xx HTTP status can still carry a failing
             // code, so both must be checked.
-            LegacyApiResponse rv = JsonConvert.DeserializeObject<LegacyApiResponse>(responseBody);
-            if (rv.code != 200)
+            Application.ApiResponse apiResponse = JsonConvert.DeserializeObject<Application.ApiResponse>(responseBody);
+            if (apiResponse.code != 200)
                 return null;
 
             try {
                 // The envelope's result is untyped, so it is serialized again and then
                 // deserialized into the concrete response type.
-                return JsonConvert.DeserializeObject<ProductListResponse>(JsonConvert.SerializeObject(rv.result));
+                return JsonConvert.DeserializeObject<ProductListResponse>(JsonConvert.SerializeObject(apiResponse.result));
             } catch {
                 log.Warn("JSON Response error: " + responseBody);
                 return null;
@@ -145,12 +144,12 @@ namespace telmeren.API.IoT.Portal
             if (!response.IsSuccessStatusCode)
                 return null;
 
-            LegacyApiResponse rv = JsonConvert.DeserializeObject<LegacyApiResponse>(responseBody);
-            if (rv.code != 200)
+            Application.ApiResponse apiResponse = JsonConvert.DeserializeObject<Application.ApiResponse>(responseBody);
+            if (apiResponse.code != 200)
                 return null;
 
             try {
-                return JsonConvert.DeserializeObject<GroupListResponse>(JsonConvert.SerializeObject(rv.result));
+                return JsonConvert.DeserializeObject<GroupListResponse>(JsonConvert.SerializeObject(apiResponse.result));
             } catch {
                 log.Warn("JSON Response error: " + responseBody);
                 return null;
@@ -181,15 +180,15 @@ namespace telmeren.API.IoT.Portal
             if (!response.IsSuccessStatusCode)
                 return null;
 
-            LegacyApiResponse rv = JsonConvert.DeserializeObject<LegacyApiResponse>(responseBody);
-            if (rv.code != 200)
+            Application.ApiResponse apiResponse = JsonConvert.DeserializeObject<Application.ApiResponse>(responseBody);
+            if (apiResponse.code != 200)
             {
                 log.Warn("Response not expected");
                 return null;
             }
 
             try {
-                return JsonConvert.DeserializeObject<DeviceListResponse>(JsonConvert.SerializeObject(rv.result));
+                return JsonConvert.DeserializeObject<DeviceListResponse>(JsonConvert.SerializeObject(apiResponse.result));
             } catch {
                 log.Warn("JSON Response error: " + responseBody);
                 return null;
