@@ -62,11 +62,10 @@ namespace telmeren.API.IoT.Application
             {
                 get
                 {
-                    List<Server> myList = new List<Server>()
+                    return new List<Server>()
                     {
                         DefaultServer, TestServer
                     };
-                    return myList;
                 }
             }
         }

@@ -92,14 +92,12 @@ namespace telmeren.API.IoT.Portal
         /// </summary>
         public async Task<ProductListResponse> GetProductList(ProductListRequest request = null)
         {
-            var payload = request;
-
-            if (payload == null) { payload = new ProductListRequest(); }
+            if (request == null) { request = new ProductListRequest(); }
             
             
             string url = this.BaseUrl + "/inventory/products/search";
             
-            HttpContent httpContent = new StringContent(JsonConvert.SerializeObject(payload));
+            HttpContent httpContent = new StringContent(JsonConvert.SerializeObject(request));
             httpContent.Headers.ContentType.MediaType = "application/json";
             HttpResponseMessage response = await this.httpClient.PostAsync(url, httpContent);
 
@@ -129,13 +127,11 @@ namespace telmeren.API.IoT.Portal
         /// </summary>
         public async Task<GroupListResponse> GetGroupList(GroupListRequest request = null)
         {
-            var payload = request;
-
-            if (payload == null) { payload = new GroupListRequest(); }
+            if (request == null) { request = new GroupListRequest(); }
 
             string url = this.BaseUrl + "/inventory/device-groups/search";
 
-            HttpContent httpContent = new StringContent(JsonConvert.SerializeObject(payload));
+            HttpContent httpContent = new StringContent(JsonConvert.SerializeObject(request));
             httpContent.Headers.ContentType.MediaType = "application/json";
             HttpResponseMessage response = await this.httpClient.PostAsync(url, httpContent);
 
@@ -163,14 +159,12 @@ namespace telmeren.API.IoT.Portal
         /// </summary>
         public async Task<DeviceListResponse> GetDeviceList(DeviceListRequest request = null)
         {
-            var payload = request;
-
-            if (payload == null) { payload = new DeviceListRequest(); }
+            if (request == null) { request = new DeviceListRequest(); }
 
             string url = this.BaseUrl + "/inventory/product/products/device-info";
 
 
-            HttpContent httpContent = new StringContent(JsonConvert.SerializeObject(payload));
+            HttpContent httpContent = new StringContent(JsonConvert.SerializeObject(request));
             httpContent.Headers.ContentType.MediaType = "application/json";
             HttpResponseMessage response = await this.httpClient.PostAsync(url, httpContent);
 
