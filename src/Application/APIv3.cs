@@ -23,10 +23,10 @@ namespace telmeren.API.IoT.Application
 
 
 
-            private Server(String nameSet, String urlSet)
+            private Server(String name, String url)
             {
-                Name = nameSet;
-                Url = urlSet;
+                Name = name;
+                Url = url;
             }
             public Server()
             {
@@ -42,8 +42,8 @@ namespace telmeren.API.IoT.Application
             }
 
             /// <summary>
-            /// Two servers are equal when both Url and Name match. The properties above return new
-            /// instances on every access, so compare them with Equals, not by reference.
+            /// Two servers are equal when both Url and Name match. The server properties below return
+            /// new instances on every access, so compare them with Equals, not by reference.
             /// </summary>
             public bool Equals(Server? other)
             {
@@ -129,7 +129,7 @@ namespace telmeren.API.IoT.Application
             var httpClientHandler = new HttpClientHandler()
             {
                 ClientCertificateOptions = ClientCertificateOption.Manual,
-                ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) =>
+                ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, certChain, policyErrors) =>
                 {
                     return policyErrors == SslPolicyErrors.None;
                 }
@@ -181,7 +181,7 @@ namespace telmeren.API.IoT.Application
             var url = _baseUrl + "/user/card";
             // A null request is sent as a default one, whose id is serialized as JSON null.
             request ??= new UserCardRequest();
-            var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(request));
+            var content = new StringContent(JsonConvert.SerializeObject(request));
             content.Headers.ContentType.MediaType = "application/json";
 
             var response = await _client.PostAsync(url, content);
@@ -194,7 +194,7 @@ namespace telmeren.API.IoT.Application
                     // Unwraps the envelope: the "result" object is serialized again and bound to
                     // the typed response. A missing "result" or any parse or binding error yields
                     // null, the same as a non-success status.
-                    return Newtonsoft.Json.JsonConvert.DeserializeObject<UserCardResponse>(Newtonsoft.Json.JsonConvert.SerializeObject(Newtonsoft.Json.JsonConvert.DeserializeObject<ApiResponse>(result).result));
+                    return JsonConvert.DeserializeObject<UserCardResponse>(JsonConvert.SerializeObject(JsonConvert.DeserializeObject<ApiResponse>(result).result));
 
                 }
                 catch
@@ -209,7 +209,7 @@ namespace telmeren.API.IoT.Application
         {
             var url = _baseUrl + "/user/config";
             request ??= new UserConfigRequest();
-            var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(request));
+            var content = new StringContent(JsonConvert.SerializeObject(request));
             content.Headers.ContentType.MediaType = "application/json";
 
             var response = await _client.PostAsync(url, content);
@@ -220,7 +220,7 @@ namespace telmeren.API.IoT.Application
                 try
                 {
                     // Same envelope unwrapping as the user card call; any error yields null.
-                    return Newtonsoft.Json.JsonConvert.DeserializeObject<UserConfigResponse>(Newtonsoft.Json.JsonConvert.SerializeObject(Newtonsoft.Json.JsonConvert.DeserializeObject<ApiResponse>(result).result));
+                    return JsonConvert.DeserializeObject<UserConfigResponse>(JsonConvert.SerializeObject(JsonConvert.DeserializeObject<ApiResponse>(result).result));
 
                 }
                 catch
@@ -236,7 +236,7 @@ namespace telmeren.API.IoT.Application
         {
             var url = _baseUrl + "/device/list";
             request ??= new DeviceListRequest();
-            var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(request));
+            var content = new StringContent(JsonConvert.SerializeObject(request));
             content.Headers.ContentType.MediaType = "application/json";
 
             var response = await _client.PostAsync(url, content);
@@ -247,7 +247,7 @@ namespace telmeren.API.IoT.Application
                 try
                 {
                     // Same envelope unwrapping as the user card call; any error yields null.
-                    return Newtonsoft.Json.JsonConvert.DeserializeObject<DeviceListResponse>(Newtonsoft.Json.JsonConvert.SerializeObject(Newtonsoft.Json.JsonConvert.DeserializeObject<ApiResponse>(result).result));
+                    return JsonConvert.DeserializeObject<DeviceListResponse>(JsonConvert.SerializeObject(JsonConvert.DeserializeObject<ApiResponse>(result).result));
 
                 }
                 catch
